@@ -58,7 +58,7 @@ namespace Boîte_à_Meuh
 			InitializeComponent();
 
 			appPath = System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase;
-			appDir = appPath.Substring(0,appPath.LastIndexOf("\\")); 
+			appDir = Path.GetDirectoryName(new Uri(appPath).LocalPath); 
 			
 		
 			initialCowDir = 1;
