@@ -79,6 +79,7 @@ namespace Boîte_à_Meuh
 			if(maxMooFiles==1)
 			{
 				this.Close();
+				return;
 			}
 
 			//General

@@ -12,7 +12,11 @@ namespace Boîte_à_Meuh
 		static void Main()
 		{	
 			//Start Form
-			Application.Run(new BAM()); 
+			BAM bam = new BAM();
+			if(!bam.IsDisposed)
+			{
+				Application.Run(bam); 
+			}
 		}
 	}
 }

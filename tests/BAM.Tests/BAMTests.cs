@@ -112,5 +112,26 @@ namespace Boîte_à_Meuh.Tests
 				Environment.CurrentDirectory = cwd;
 			}
 		}
+
+		[Fact]
+		public void WithoutSoundsTheProgramEndsQuietly()
+		{
+			string[] sounds = Directory.GetFiles(dir, "meuh*.wav");
+			foreach(string sound in sounds)
+			{
+				File.Move(sound, sound + ".away");
+			}
+			try
+			{
+				typeof(BAM).Assembly.EntryPoint.Invoke(null, null);
+			}
+			finally
+			{
+				foreach(string sound in sounds)
+				{
+					File.Move(sound + ".away", sound);
+				}
+			}
+		}
 	}
 }
