@@ -320,6 +320,14 @@ namespace Boîte_à_Meuh
 				{
 					components.Dispose();
 				}
+				BAMTimer.Dispose();
+				g?.Dispose();
+				gBuffer?.Dispose();
+				bmpBuffer?.Dispose();
+				laVache?.Dispose();
+				yeuxVache?.Dispose();
+				close?.Dispose();
+				close2?.Dispose();
 			}
 			base.Dispose( disposing );
 		}
