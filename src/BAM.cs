@@ -102,7 +102,6 @@ namespace Boîte_à_Meuh
 			bmpBuffer = new Bitmap(this.Width,this.Height);
 			gBuffer = Graphics.FromImage(bmpBuffer);
 
-			Pen mPen = new Pen(Color.White);
 			gBuffer.Clear(Color.White);
 
 			//MotionCalc
